@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UIElements;
+
+public static class VisualElementExtensions
+{
+    /// <summary>
+    /// The active state is tracked only by this background color, so any other code that sets the
+    /// same color makes a button count as active.
+    /// </summary>
+    private static Color _active = new(0.3f, 0.3f, 0.3f);
+    public static void ToggleActive(this Button button)
+    {
+        if (button.style.backgroundColor == _active)
+        {
+            SetInactiveButton(button);
+            return;
+        }
+        SetActiveButton(button);
+    }
+    public static void SetActiveButton(this Button button)
+    {
+        button.style.backgroundColor = _active;
+    }
+
+    public static void SetInactiveButton(this Button button)
+    {
+        // Clearing the inline style lets the USS class colors apply again.
+        button.style.backgroundColor = StyleKeyword.Null;
+
+    }
+}
