@@ -129,6 +129,7 @@ public class ComputeGPUNoiseData : ComputeGPUNoiseBase
         if (numFilters > 0) _noiseFilterBuffer.SetData(ndc.DWFilters.Concat(ndc.NoiseFilters).ToArray());
         
         bool resultsChanged = UpdateResultsArray(ndc);
+        _noiseDataContainer = ndc;
 
         // A changed dimension selects another kernel, so the results buffer has to be bound again
         // even if its size is unchanged.

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using Unity.Mathematics;
 using UnityEngine;
-using static Noise;
 using static Unity.Mathematics.math;
 
 public class ComputeGPUNoiseDataNaive : ComputeGPUNoiseBase
@@ -58,6 +57,7 @@ public class ComputeGPUNoiseDataNaive : ComputeGPUNoiseBase
         // This must run before the receiver is notified, because a change in size replaces both
         // the array and the buffer.
         bool resultsArrayUpdated = UpdateResultsArray(ndc);
+        _noiseDataContainer = ndc;
         if(ResultsBuffer == null || resultsArrayUpdated)
         {
             UpdateResultsBuffer();

@@ -1,3 +1,4 @@
+using Unity.Mathematics;
 using Unity.Jobs;
 using UnityEngine;
 using static ProcessNoiseData;

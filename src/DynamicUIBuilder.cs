@@ -103,13 +103,11 @@ public static class DynamicUIBuilder
             else
             {
                 Debug.Log($"{fieldName}: {r.max}");
-                // The 0..10 constructor range is overwritten at once by the Range attribute bounds
-                // below, with the range min and max truncated to int.
-                var rf = new SliderInt(fieldName, 0, 10)
+                // The Range attribute bounds, truncated to int, are given before the value, which the
+                // slider clamps to its range.
+                var rf = new SliderInt(fieldName, (int)r.min, (int)r.max)
                 {
                     value = (int)field.GetValue(target),
-                    lowValue = (int)r.min,
-                    highValue = (int)r.max,
                     showInputField = true
                 };
                 rf.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
@@ -149,11 +147,9 @@ public static class DynamicUIBuilder
             else
             {
                 Debug.Log($"{fieldName}: {r.max}");
-                var rf = new Slider(fieldName, 0, 10)
+                var rf = new Slider(fieldName, r.min, r.max)
                 {
                     value = (float)field.GetValue(target),
-                    lowValue = r.min,
-                    highValue = r.max,
                     showInputField = true
                 };
                 rf.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));

@@ -181,8 +181,9 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
                 // slider's value again.
                 _dimensions = evt.newValue;
 
-                OnUpdateDimensions();
-                MarkDirty();
+                // Set again through Resolution, so the cap of the new dimension count applies; the
+                // setter rebuilds the fields and marks the data dirty.
+                Resolution = _resolution;
             });
             _basicFoldout.Add(_dimensionsField);
 
@@ -349,12 +350,12 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
         Scale = data.Scale;
         Offset = data.Offset;
 
-        // Bit layout of RidgeInvPowNorm: bit 0 ridged, bit 1 invert, bit 2 normalize to 0..1, bit
-        // 3 power function.
+        // Bit layout of RidgeInvPowNorm: bit 0 ridged, bit 1 invert, bit 2 power function, bit 3
+        // normalize to 0..1.
         Ridged = (data.RidgeInvPowNorm & (1 << 0)) != 0;
         Invert = (data.RidgeInvPowNorm & (1 << 1)) != 0;
-        Normalize01 = (data.RidgeInvPowNorm & (1 << 2)) != 0;
-        UsePowerFunction = (data.RidgeInvPowNorm & (1 << 3)) != 0;
+        UsePowerFunction = (data.RidgeInvPowNorm & (1 << 2)) != 0;
+        Normalize01 = (data.RidgeInvPowNorm & (1 << 3)) != 0;
         PowAmount = data.PowAmount;
 
         NoiseFilters.Clear();
@@ -365,6 +366,8 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
         foreach (var filter in ndc.DWFilters)
             DWFilters.Add(new NoiseFilter(this, filter));
 
+        // The setters above marked the data dirty; a fresh load starts clean.
+        _isDirty = false;
         BuildUI();
         // previewOnly keeps a fresh load from showing the unsaved marker.
         MarkDirty(true);
@@ -426,7 +429,18 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
         foreach (var filter in DWFilters)
             dwfsList.Add(filter.GetNoiseFilterStruct());
 
-        SaveLoadSystem.SaveNoiseData(NoiseName, GetNoiseDataStructs());
+        var ndc = GetNoiseDataStructs();
+        SaveLoadSystem.SaveNoiseData(NoiseName, ndc);
+
+        // The saved noise is listed in the loader at once, as after a restart. Building it binds
+        // the shared preview material, so this noise binds it again.
+        var noises = UIManager.Instance.Noises;
+        if (!noises.TryGetValue(NoiseName, out var listed) || listed != this)
+        {
+            listed?.Dispose();
+            noises[NoiseName] = new NoiseData(ndc, NoiseName);
+            MarkDirty(true);
+        }
     }
 
     public void Show()
@@ -479,9 +493,9 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
     {
         NoiseDataContainer ndc;
 
-        // The default noise has no file, so a freshly built default stands in for it; the
-        // temporary instance's preview is disposed straight away.
-        if (this != UIManager.DefaultNoiseData)
+        // A noise with no file (such as the default before it is saved) is rebuilt as a fresh
+        // default; the temporary instance's preview is disposed straight away.
+        if (Array.IndexOf(SaveLoadSystem.GetNoiseDataFileNames(), NoiseName) >= 0)
         {
             ndc = SaveLoadSystem.LoadNoiseData(NoiseName);
         }

@@ -9,7 +9,7 @@ public partial class NoiseFilter : NoiseUIBase, IToggleable
     /// Element whose visibility Show, Hide and Toggle change; the shown code never assigns it.
     /// </summary>
     public VisualElement Target { get; set; }
-    public bool Visible { get; set; }
+    public bool Visible { get; set; } = true;
     public NoiseData NoiseData { get; private set; }
     public ENoiseApplication ApplicationType;
     public ENoiseType NoiseType;

@@ -20,8 +20,8 @@ public partial class NoiseFilterListField : CustomListField<NoiseFilter>
         NoiseData = nd;
         ItemList = nfs;
         BuildUI();
-        // Marks the noise data dirty once at construction as well as on every later edit.
-        OnValueChanged();
+        // Builds the rows only; the noise data is marked dirty on later edits.
+        base.OnValueChanged();
     }
 
     protected override void AddItem()

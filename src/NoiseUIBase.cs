@@ -57,6 +57,8 @@ public abstract partial class NoiseUIBase : VisualElement
 
         _scaleField = GetFloatDimensionsField(dimensions, "Scale", Scale, (newVal) => { Scale = newVal; });
         _offsetField = GetFloatDimensionsField(dimensions, "Offset", Offset, (newVal) => { Offset = newVal; });
+        _preProcessContainer.Add(_scaleField);
+        _preProcessContainer.Add(_offsetField);
     }
 
     protected void BuildPostProcess()

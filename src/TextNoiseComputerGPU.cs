@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Unity.Mathematics;
 using UnityEngine;
-using static TextHelpers;
 using static Unity.Mathematics.math;
 
 /// <summary>
@@ -93,6 +92,9 @@ public class TextNoiseComputerGPU
         // selected before any buffers are bound, because every SetBuffer call targets
         // _kernelIndex.
         _kernelIndex = _dimToKernelMap[timelyND.Dimensions];
+        _noiseDataContainer = ndc;
+        // The texture colours are bound per kernel, so a new kernel gets them too.
+        if (dimChanged && _textureColorsBuffer != null) _computeNoiseShader.SetBuffer(_kernelIndex, "_textureColorsBuffer", _textureColorsBuffer);
         UpdateNoiseDataBuffer(timelyND);
         uint filterCount = ndc.Data.NoiseFiltersCount + ndc.Data.DWFiltersCount;
         if (_noiseFilterBuffer == null || _noiseFilterBuffer.count != filterCount)
@@ -164,8 +166,8 @@ public class TextNoiseComputerGPU
         _computeNoiseShader.SetInt("multNoise", tds.MultiplyWNoise);
         if(_textureColorsBuffer == null || !_textureColorsBuffer.IsValid() || colors.Count != _textureColorsBuffer.count)
         {
-            // The texture buffer is bound only to the kernel that is current at this point. A
-            // later change of kernel does not rebind it unless the colour count changes.
+            // The texture buffer is bound to the kernel current at this point; OnNoiseUpdate
+            // binds it to each later kernel.
             UpdateTextureColorBuffer(colors.Count);
         }
         _textureColorsBuffer.SetData(colors);

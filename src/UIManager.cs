@@ -140,7 +140,8 @@ public class UIManager : MonoBehaviour, INoiseGetter
         var isLeftCol = LeftPanel.Contains(CurrentNoiseData);
         CurrentNoiseData.NoisePreview.Target = null;
         CurrentNoiseData = nd;
-        CurrentNoiseData.NoisePreview.Visible = wasVisible;
+        if (wasVisible) CurrentNoiseData.NoisePreview.Show();
+        else CurrentNoiseData.NoisePreview.Hide();
         CurrentNoiseData.NoisePreview.Target = target;
         if (isLeftCol)
         {

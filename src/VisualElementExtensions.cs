@@ -28,4 +28,13 @@ public static class VisualElementExtensions
         button.style.backgroundColor = StyleKeyword.Null;
 
     }
+
+    /// <summary>
+    /// Adds the class and returns the same element, typed as it came in, so calls can be chained.
+    /// </summary>
+    public static T AddClass<T>(this T element, string className) where T : VisualElement
+    {
+        element.AddToClassList(className);
+        return element;
+    }
 }
