@@ -158,22 +158,26 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
                     _noiseComputer = _optimizedToggle.value
                         ? new ComputeCPUNoiseDataBurst(dataContainer, _optimizedToggle.value)
                         {
-                            ComputeParallel = _multiThreadedToggle.value
+                            ComputeParallel = _multiThreadedToggle.value,
+                            UseUnityNoise = _unityNoiseToggle.value
                         }
                         : new ComputeCPUNoiseData(dataContainer, _optimizedToggle.value)
                         {
-                            ComputeParallel = _multiThreadedToggle.value
+                            ComputeParallel = _multiThreadedToggle.value,
+                            UseUnityNoise = _unityNoiseToggle.value
                         };
                     break;
                 case EComputeMode.CPU_UsingJobsSystem:
                     _noiseComputer = _optimizedToggle.value
                         ? new ComputeCPUNoiseJobsBurst(dataContainer, _optimizedToggle.value)
                         {
-                            ComputeParallel = _multiThreadedToggle.value
+                            ComputeParallel = _multiThreadedToggle.value,
+                            UseUnityNoise = _unityNoiseToggle.value
                         }
                         : new ComputeCPUNoiseJobs(dataContainer, _optimizedToggle.value)
                         {
-                            ComputeParallel = _multiThreadedToggle.value
+                            ComputeParallel = _multiThreadedToggle.value,
+                            UseUnityNoise = _unityNoiseToggle.value
                         };
                     break;
                 case EComputeMode.GPU:
@@ -344,10 +348,9 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
     {
         if (_benchmarkIsRunning)
         {
-            EndBenchmark();
-            // Setting this before nothing else runs keeps the stop from being saved. It takes
-            // effect only for later runs, because EndBenchmark has already checked the flag.
+            // Set before EndBenchmark checks it, so the stopped run is neither saved nor continued.
             _computeOnce = true;
+            EndBenchmark();
             return;
         }
         
@@ -411,9 +414,9 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         _toggleLongBenchmark.text = "Start Benchmark";
         _benchmarkIsRunning = false;
         
-        // Average throws on an empty list. Ending a run before any frame has been recorded, for
-        // example by stopping during the GPU warm-up, reaches this with no samples.
-        float avg = _benchDeltaTimes.Average();
+        // A run stopped before any frame has been recorded, for example during the GPU warm-up,
+        // has no samples; its average is taken as 0.
+        float avg = _benchDeltaTimes.DefaultIfEmpty().Average();
 
         Dictionary<string, float> results = new()
         {

@@ -105,12 +105,11 @@ public partial class ColorPickerElement : VisualElement, INotifyValueChanged<Col
             }
         };
 
-        // Moving a slider only repaints the preview. OnValueChanged is raised only by
-        // SetValueWithNotify and the value setter.
-        _redSlider.RegisterValueChangedCallback(evt => UpdatePreview());
-        _greenSlider.RegisterValueChangedCallback(evt => UpdatePreview());
-        _blueSlider.RegisterValueChangedCallback(evt => UpdatePreview());
-        _alphaSlider.RegisterValueChangedCallback(evt => UpdatePreview());
+        // Moving a slider repaints the preview and raises OnValueChanged with the new colour.
+        _redSlider.RegisterValueChangedCallback(evt => SetValueWithNotify(value));
+        _greenSlider.RegisterValueChangedCallback(evt => SetValueWithNotify(value));
+        _blueSlider.RegisterValueChangedCallback(evt => SetValueWithNotify(value));
+        _alphaSlider.RegisterValueChangedCallback(evt => SetValueWithNotify(value));
 
         _mainConteiner = new VisualElement();
 

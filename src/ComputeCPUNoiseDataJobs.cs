@@ -108,6 +108,8 @@ public class ComputeCPUNoiseJobsBurst : ComputeCPUNoiseDataJobsBase
 
     public override void Compute()
     {
+        // UseUnityNoise may be set after the constructor built the job (an object initializer).
+        _computeNoiseJob.UseUnityNoise = UseUnityNoise;
         // Chains onto the previous handle and uses batches of 64 indices per worker when running
         // in parallel.
         if (ComputeParallel) _jobHandle = _computeNoiseJob.ScheduleParallel(_resultNativeArray.Length, 64, _jobHandle);
@@ -145,6 +147,7 @@ public class ComputeCPUNoiseJobs : ComputeCPUNoiseDataJobsBase
 
     public override void Compute()
     {
+        _computeNoiseJob.UseUnityNoise = UseUnityNoise;
         if (ComputeParallel) _jobHandle = _computeNoiseJob.ScheduleParallel(_resultNativeArray.Length, 64, _jobHandle);
         else _jobHandle = _computeNoiseJob.Schedule(_resultNativeArray.Length, _jobHandle);
         _jobHandle.Complete();

@@ -117,9 +117,6 @@ public partial class TextureColorField : VisualElement, INotifyValueChanged<Text
         _colorPicker = new ColorPickerElement();
         _colorPicker.OnValueChanged += (col) =>
         {
-            // Writes back to the picker that raised the change; this relies on the picker not
-            // re-raising OnValueChanged for the same colour.
-            Color = col;
             OnValueChanged?.Invoke(GetStruct());
         };
         Add(_colorPicker);

@@ -11,8 +11,8 @@ using static TextNoiseComputerGPU;
 public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
 {
     /// <summary>
-    /// The noise this texture is built from. OnNoiseUpdate is subscribed to it and must be
-    /// unsubscribed before it is replaced.
+    /// The noise this texture is built from. OnNoiseUpdate is subscribed to it, shown or hidden,
+    /// and must be unsubscribed before it is replaced.
     /// </summary>
     NoiseData _noiseData;
 
@@ -110,8 +110,7 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
         _noisePreviewTarget = new();
         noiseDataFoldout.Add(_noisePreviewTarget);
 
-        // The button text is set once here. GetNoise and LoadTextureData change _noiseData later,
-        // and only GetNoise updates this text.
+        // The button text is set here and updated by GetNoise, which LoadTextureData also uses.
         _noiseDataBtn = new(() => _noiseData.Toggle()) { text = "Selected Noise: " + _noiseData.NoiseName };
         _noiseDataBtn.AddToClassList("grow");
 
@@ -236,9 +235,12 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
     /// <param name="textureData"></param>
     public void LoadTextureData(TextureDataS textureData)
     {
-        // The indexer throws if the saved noise name no longer exists in Noises. The old noise's
-        // OnNoiseUpdate subscription is not moved to the new noise.
-        _noiseData = UIManager.Instance.Noises[textureData.NoiseName];
+        // The default noise is not in Noises; any other name must still be there, or the indexer
+        // throws. The noise is switched as a pick in the noise loader switches it.
+        NoiseData noiseData = textureData.NoiseName == UIManager.DefaultNoiseData.NoiseName
+            ? UIManager.DefaultNoiseData : UIManager.Instance.Noises[textureData.NoiseName];
+        UIManager.Instance.GetNoise(noiseData);
+        GetNoise(noiseData);
         TextureName = textureData.Name;
         _multiplyWNoise.value = textureData.MultiplyWNoise != 0;
         // The list is cleared before loading so colours from earlier entries are not mixed in.
@@ -249,7 +251,6 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
             TextureColorFields.AddItem(new TextureColorField(textureColor));
         }
 
-        OnNoiseUpdate(_noiseData.GetNoiseDataStructs());
         OnTextureUpdate();
     }
 
@@ -326,9 +327,6 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
 
         UIManager.NoiseLoader.Subscribe(this);
         MainButtons.TextureEditorBtn.SetActiveButton();
-        // Show and Hide add and remove this handler. Show is not guarded, so a second Show without
-        // a Hide adds it twice.
-        _noiseData.OnValueChangedCallback += OnNoiseUpdate;
     }
 
     public void Hide()
@@ -340,7 +338,6 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
         TexturePreview.Target = null;
         Target.Clear();
         MainButtons.TextureEditorBtn.SetInactiveButton();
-        _noiseData.OnValueChangedCallback -= OnNoiseUpdate;
         _noiseData.NoisePreview.Target = UIManager.CurrentNoiseData.Visible ? UIManager.RightPanel : null;
     }
 

@@ -27,7 +27,8 @@ public static class App
     public static void CloseScreens()
     {
         _ = Host;
-        if (UIManager.TextureEditorUI.Visible) Run("click Texture Editor");
+        // The open editor's title "Texture Editor" comes before the main button.
+        if (UIManager.TextureEditorUI.Visible) Run("click Texture Editor #2");
         if (UIManager.BenchmarkUI.Visible) Run("click Benchmark");
         if (UIManager.LeftPanel.Contains(UIManager.CurrentNoiseData)) Run("click Noise Editor");
     }
