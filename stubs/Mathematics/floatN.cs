@@ -13,9 +13,6 @@ namespace Unity.Mathematics
         public float2(float v) : this(v, v) { }
 
         public float2 xy { get => this; set => this = value; }
-        public float2 yx => new float2(y, x);
-        public float2 xx => new float2(x, x);
-        public float2 yy => new float2(y, y);
 
         public float this[int i]
         {
@@ -50,11 +47,6 @@ namespace Unity.Mathematics
         public float3(float v) : this(v, v, v) { }
 
         public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float2 xz => new float2(x, z);
-        public float2 yz => new float2(y, z);
-        public float2 yx => new float2(y, x);
-        public float2 zx => new float2(z, x);
-        public float2 zy => new float2(z, y);
         public float3 xyz { get => this; set => this = value; }
 
         public float this[int i]
@@ -87,13 +79,9 @@ namespace Unity.Mathematics
         public float x, y, z, w;
         public float4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
         public float4(float3 xyz, float w) : this(xyz.x, xyz.y, xyz.z, w) { }
-        public float4(float2 xy, float2 zw) : this(xy.x, xy.y, zw.x, zw.y) { }
         public float4(float v) : this(v, v, v, v) { }
 
         public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float2 zw => new float2(z, w);
-        public float2 xz => new float2(x, z);
-        public float2 yw => new float2(y, w);
         public float3 xyz { get => new float3(x, y, z); set { x = value.x; y = value.y; z = value.z; } }
 
         public float this[int i]

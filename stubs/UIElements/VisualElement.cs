@@ -31,8 +31,6 @@ namespace UnityEngine.UIElements
             public VisualElement parent => m_Owner.m_Parent;
             public int childCount => m_Owner.m_Children.Count;
             public VisualElement this[int index] => m_Owner.m_Children[index];
-            public VisualElement ElementAt(int index) => this[index];
-            public int IndexOf(VisualElement element) => m_Owner.m_Children.IndexOf(element);
             public IEnumerable<VisualElement> Children() => m_Owner.m_Children.AsReadOnly();
 
             public void Add(VisualElement child) => Insert(-1, child);
@@ -89,7 +87,6 @@ namespace UnityEngine.UIElements
         public int childCount => Content.m_Children.Count;
         public VisualElement this[int key] => Content.m_Children[key];
         public VisualElement ElementAt(int index) => this[index];
-        public int IndexOf(VisualElement element) => Content.m_Children.IndexOf(element);
         public IEnumerable<VisualElement> Children() => Content.m_Children.AsReadOnly();
 
         /// <summary>True when child is a direct or indirect descendant of this element (not this element itself).</summary>
@@ -104,9 +101,6 @@ namespace UnityEngine.UIElements
         {
             if (!m_Classes.Contains(className)) m_Classes.Add(className);
         }
-        public void RemoveFromClassList(string className) => m_Classes.Remove(className);
-        public bool ClassListContains(string cls) => m_Classes.Contains(cls);
-        public IEnumerable<string> GetClasses() => m_Classes.AsReadOnly();
 
         /// <summary>Registering the same callback again for the same phase does nothing.</summary>
         public void RegisterCallback<TEventType>(EventCallback<TEventType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown)
@@ -115,12 +109,6 @@ namespace UnityEngine.UIElements
             if (callback == null) throw new ArgumentNullException(nameof(callback));
             if (m_Callbacks.Any(c => c.type == typeof(TEventType) && c.phase == useTrickleDown && c.callback.Equals(callback))) return;
             m_Callbacks.Add((typeof(TEventType), callback, useTrickleDown, e => callback((TEventType)e)));
-        }
-
-        public void UnregisterCallback<TEventType>(EventCallback<TEventType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown)
-            where TEventType : EventBase<TEventType>, new()
-        {
-            m_Callbacks.RemoveAll(c => c.type == typeof(TEventType) && c.phase == useTrickleDown && c.callback.Equals(callback));
         }
 
         /// <summary>
@@ -142,14 +130,14 @@ namespace UnityEngine.UIElements
     {
         /// <summary>
         /// First element of type T, in tree order over the real hierarchy, starting with e itself (as UQuery
-        /// does), whose name and class match when given.
+        /// does).
         /// </summary>
-        public static T Q<T>(this VisualElement e, string name = null, string className = null) where T : VisualElement
+        public static T Q<T>(this VisualElement e) where T : VisualElement
         {
-            if (e is T t && (name == null || e.name == name) && (className == null || e.ClassListContains(className)))
+            if (e is T t)
                 return t;
             for (int i = 0; i < e.hierarchy.childCount; i++)
-                if (e.hierarchy[i].Q<T>(name, className) is T found) return found;
+                if (e.hierarchy[i].Q<T>() is T found) return found;
             return null;
         }
     }

@@ -72,15 +72,15 @@ namespace UnityEngine
             var names = new List<string>();
             foreach (Match m in Regex.Matches(source, @"^[ \t]*#pragma[ \t]+kernel[ \t]+(\w+)", RegexOptions.Multiline))
                 names.Add(m.Groups[1].Value);
-            KernelNames = names;
+            _kernelNames = names;
         }
 
-        /// <summary>Not in Unity: the kernel names in order; the index is the kernel index.</summary>
-        public IReadOnlyList<string> KernelNames { get; }
+        /// <summary>The kernel names in order; the index is the kernel index.</summary>
+        readonly List<string> _kernelNames;
 
         public int FindKernel(string name)
         {
-            int index = ((List<string>)KernelNames).IndexOf(name);
+            int index = _kernelNames.IndexOf(name);
             if (index < 0) throw new ArgumentException($"Kernel '{name}' not found.");
             return index;
         }
@@ -98,7 +98,7 @@ namespace UnityEngine
 
         int CheckKernel(int kernelIndex)
         {
-            if (kernelIndex < 0 || kernelIndex >= KernelNames.Count) throw new ArgumentException($"Kernel index ({kernelIndex}) out of range");
+            if (kernelIndex < 0 || kernelIndex >= _kernelNames.Count) throw new ArgumentException($"Kernel index ({kernelIndex}) out of range");
             return kernelIndex;
         }
     }

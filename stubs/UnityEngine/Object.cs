@@ -80,18 +80,6 @@ namespace UnityEngine
             }
         }
 
-        public Color[] GetPixels()
-        {
-            var colors = new Color[width * height];
-            for (int i = 0; i < colors.Length; i++)
-            {
-                int p = i * _channels;
-                colors[i] = new Color(_pixels[p] / 255f, _pixels[p + 1] / 255f, _pixels[p + 2] / 255f,
-                    _channels == 4 ? _pixels[p + 3] / 255f : 1f);
-            }
-            return colors;
-        }
-
         /// <summary>Uploads to the GPU in Unity; the stand-in has nothing to upload.</summary>
         public void Apply() { }
 
