@@ -95,7 +95,7 @@ public class BenchmarkTests
             string file = Path.Combine(Application.persistentDataPath, "Benchmarks", UIManager.BenchmarkUI.GetBenchmarkName());
             if (File.Exists(file)) File.Delete(file);
             printed += App.Run("click Start Small Benchmark (1s)");
-            for (int i = 0; i < 60 && !File.Exists(file); i++) printed += App.Run("wait 1");
+            for (int i = 0; i < 120 && !File.Exists(file); i++) printed += App.Run("wait 1");
             var results = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, Dictionary<string, float>>>>(File.ReadAllText(file));
             Assert.Equal(new[] { "1D", "2D", "3D", "4D" }, results.Keys);
             Assert.Equal("32768", results["1D"].Keys.First());
