@@ -101,7 +101,8 @@ public class Host
                 return;
             case "click":
                 var (text, index) = SplitIndex(rest);
-                var target = Shown(Root).Where(e => TextOf(e) == text).ElementAtOrDefault(index);
+                // An element with no text or label is named by its kind, e.g. Button.
+                var target = Shown(Root).Where(e => TextOf(e) == text || (string.IsNullOrEmpty(TextOf(e)) && e.GetType().Name == text)).ElementAtOrDefault(index);
                 if (target == null)
                     output.WriteLine($"No shown element '{text}' #{index + 1}");
                 else

@@ -63,6 +63,8 @@ public abstract partial class NoiseUIBase : VisualElement
 
     protected void BuildPostProcess()
     {
+        // A rebuild (LoadFromStruct) reuses the container, so the toggles of an earlier build go.
+        _postProcessContainer.Clear();
 
         var ridgedToggle = new Toggle("Ridged") { value = Ridged };
         ridgedToggle.RegisterValueChangedCallback(evt =>

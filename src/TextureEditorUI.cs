@@ -261,9 +261,11 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
     private void SaveToPng()
     {
         float3[] normals = TexturePreview.GetNormals();
-        // The image size comes from the noise resolution. The normals array must hold exactly x*y
+        // The image size comes from the noise resolution: x by y, or x by 1 for a 1D noise, whose
+        // one row is all that is computed. The normals array must hold exactly width*height
         // entries for SetPixels to accept it.
-        Texture2D normalsTex = new Texture2D(_noiseData.Resolution.x, _noiseData.Resolution.y, TextureFormat.RGB24, false, false);
+        int height = _noiseData.Dimensions == 1 ? 1 : _noiseData.Resolution.y;
+        Texture2D normalsTex = new Texture2D(_noiseData.Resolution.x, height, TextureFormat.RGB24, false, false);
         Color[] pixels = new Color[normals.Length];
 
         for (int i = 0; i < normals.Length; ++i)
@@ -282,7 +284,7 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
 
 
         float3[] colors = TexturePreview.GetColorsArray();
-        Texture2D result = new Texture2D(_noiseData.Resolution.x, _noiseData.Resolution.y, TextureFormat.RGB24, false, false); 
+        Texture2D result = new Texture2D(_noiseData.Resolution.x, height, TextureFormat.RGB24, false, false); 
         pixels = new Color[colors.Length];
 
         for(int i = 0; i < colors.Length; ++i)

@@ -137,8 +137,15 @@ public class NoiseEditorTests
         Assert.NotNull(SaveLoadSystem.LoadNoiseData("UnnamedNoiseWompWomp"));
 
         string name = "nt-save-" + Guid.NewGuid().ToString("N");
-        Run($"set Noise Name = {name}", "set Seed = 7", "click Save", "set Seed = 9", "click Reload from file");
+        // The noise's own Post process is the last foldout of the editor's body.
+        Toggle[] PostProcess() => nd.Q<ScrollView>().Children().OfType<Foldout>().Last().Children().OfType<Toggle>().ToArray();
+        Run($"set Noise Name = {name}", "set Seed = 7");
+        PostProcess()[0].value = true;
+        Run("click Save", "set Seed = 9");
+        PostProcess()[0].value = false;
+        Run("click Reload from file", "click Reload from file");
         Assert.Equal(7, nd.Seed);
+        Assert.Equal(new[] { true, false, false, false }, PostProcess().Select(t => t.value));
         Assert.Equal("Noise Editor: " + name, Title(nd));
         Assert.Equal(7u, SaveLoadSystem.LoadNoiseData(name).Data.Seed);
 

@@ -19,14 +19,14 @@ public class TextureEditorTests
     static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
 
     /// <summary>
-    /// Opens the Texture Editor on a fresh 2D noise of x by y, picked in the noise loader; the noise
-    /// is registered as Start registers a saved one.
+    /// Opens the Texture Editor on a fresh noise (2D unless told) of x by y, picked in the noise
+    /// loader; the noise is registered as Start registers a saved one.
     /// </summary>
-    static NoiseData Open(int x = 24, int y = 16)
+    static NoiseData Open(int x = 24, int y = 16, uint dimensions = 2)
     {
         App.CloseScreens();
         var ndc = UIManager.DefaultNoiseData.GetNoiseDataStructs();
-        ndc.Data.Dimensions = 2;
+        ndc.Data.Dimensions = dimensions;
         ndc.Data.Resolution = new uint3((uint)x, (uint)y, 1);
         string name = Unique("noise-");
         var nd = UIManager.Instance.Noises[name] = new NoiseData(ndc, name);
@@ -97,9 +97,9 @@ public class TextureEditorTests
         bool mult = Ed.GetStruct().MultiplyWNoise != 0;
         string name = Unique("tex-");
         string printed = App.Run("set Gradient % at upper value #2 = 0.4", "click Multply with noise", "set Texture Name = " + name);
-        var picker = Bands[0].Q<ColorPickerElement>();
-        using (var evt = ClickEvent.GetPooled()) { evt.target = picker.Q<Button>(); evt.target.SendEvent(evt); }
-        printed += App.Run("set R = 0.25", "set A = 0.5");
+        // The second band's swatch, a Button with no text, opens its sliders.
+        printed += App.Run("click Button #2", "set R = 0.25", "set A = 0.5", "click Save");
+        var picker = Bands[1].Q<ColorPickerElement>();
 
         var tds = Ed.GetStruct();
         Assert.Equal(name, tds.Name);
@@ -109,7 +109,8 @@ public class TextureEditorTests
         Assert.Equal(tds.TextColors, Bound());
         Assert.Equal(new[] { 0f, 0.1f, 0.2f }, Mins());
         Assert.Equal(0.4f, Bound()[1].GradientTop, 4);
-        Assert.Equal(new float4(0.25f, picker.value.g, picker.value.b, 0.5f), Bound()[0].Color);
+        Assert.Equal(new float4(0.25f, picker.value.g, picker.value.b, 0.5f), Bound()[1].Color);
+        Assert.Equal(Bound()[1].Color, SaveLoadSystem.LoadTextureData(name).TextColors[1].Color);
         Assert.DoesNotContain("Exception", printed);
     }
 
@@ -226,5 +227,11 @@ public class TextureEditorTests
         Assert.All(colors.bytes, b => Assert.Equal(0, b));
         Assert.All(normals.bytes, b => Assert.Equal(128, b));
         Assert.Equal(24 * 16 * 3, normals.bytes.Length);
+
+        // A 1D noise computes one row: its images are x by 1.
+        Open(24, 16, 1);
+        Assert.DoesNotContain("Exception", App.Run("set Texture Name = " + name + "-1D", "click Save PNG"));
+        Assert.Equal((24, 1), (Png(name + "-1D").w, Png(name + "-1D").h));
+        Assert.Equal((24, 1), (Png(name + "-1D_normals").w, Png(name + "-1D_normals").h));
     }
 }
