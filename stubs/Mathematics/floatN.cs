@@ -12,14 +12,6 @@ namespace Unity.Mathematics
         public float2(float x, float y) { this.x = x; this.y = y; }
         public float2(float v) : this(v, v) { }
 
-        public float2 xy { get => this; set => this = value; }
-
-        public float this[int i]
-        {
-            get => i switch { 0 => x, 1 => y, _ => throw new IndexOutOfRangeException() };
-            set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); }
-        }
-
         public static implicit operator float2(float v) => new float2(v);
         public static implicit operator float2(int2 v) => new float2(v.x, v.y);
         public static implicit operator float2(uint2 v) => new float2(v.x, v.y);
@@ -30,7 +22,6 @@ namespace Unity.Mathematics
         public static float2 operator -(float2 a, float2 b) => new float2(a.x - b.x, a.y - b.y);
         public static float2 operator *(float2 a, float2 b) => new float2(a.x * b.x, a.y * b.y);
         public static float2 operator /(float2 a, float2 b) => new float2(a.x / b.x, a.y / b.y);
-        public static float2 operator -(float2 a) => new float2(-a.x, -a.y);
 
         public bool Equals(float2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is float2 v && Equals(v);
@@ -47,13 +38,6 @@ namespace Unity.Mathematics
         public float3(float v) : this(v, v, v) { }
 
         public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
-        public float3 xyz { get => this; set => this = value; }
-
-        public float this[int i]
-        {
-            get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException() };
-            set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); }
-        }
 
         public static implicit operator float3(float v) => new float3(v);
         public static implicit operator float3(int3 v) => new float3(v.x, v.y, v.z);
@@ -65,7 +49,6 @@ namespace Unity.Mathematics
         public static float3 operator -(float3 a, float3 b) => new float3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static float3 operator *(float3 a, float3 b) => new float3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static float3 operator /(float3 a, float3 b) => new float3(a.x / b.x, a.y / b.y, a.z / b.z);
-        public static float3 operator -(float3 a) => new float3(-a.x, -a.y, -a.z);
 
         public bool Equals(float3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is float3 v && Equals(v);
@@ -84,12 +67,6 @@ namespace Unity.Mathematics
         public float2 xy { get => new float2(x, y); set { x = value.x; y = value.y; } }
         public float3 xyz { get => new float3(x, y, z); set { x = value.x; y = value.y; z = value.z; } }
 
-        public float this[int i]
-        {
-            get => i switch { 0 => x, 1 => y, 2 => z, 3 => w, _ => throw new IndexOutOfRangeException() };
-            set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else if (i == 3) w = value; else throw new IndexOutOfRangeException(); }
-        }
-
         public static implicit operator float4(float v) => new float4(v);
         public static implicit operator float4(int4 v) => new float4(v.x, v.y, v.z, v.w);
         public static implicit operator float4(Vector4 v) => new float4(v.x, v.y, v.z, v.w);
@@ -99,7 +76,6 @@ namespace Unity.Mathematics
         public static float4 operator -(float4 a, float4 b) => new float4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
         public static float4 operator *(float4 a, float4 b) => new float4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
         public static float4 operator /(float4 a, float4 b) => new float4(a.x / b.x, a.y / b.y, a.z / b.z, a.w / b.w);
-        public static float4 operator -(float4 a) => new float4(-a.x, -a.y, -a.z, -a.w);
 
         public bool Equals(float4 o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override bool Equals(object o) => o is float4 v && Equals(v);

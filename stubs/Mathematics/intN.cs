@@ -9,23 +9,12 @@ namespace Unity.Mathematics
     {
         public int x, y;
         public int2(int x, int y) { this.x = x; this.y = y; }
-        public int2(int v) : this(v, v) { }
 
         public int this[int i]
         {
             get => i switch { 0 => x, 1 => y, _ => throw new IndexOutOfRangeException() };
             set { if (i == 0) x = value; else if (i == 1) y = value; else throw new IndexOutOfRangeException(); }
         }
-
-        public static implicit operator int2(int v) => new int2(v);
-        public static explicit operator int2(float2 v) => new int2((int)v.x, (int)v.y);
-
-        public static int2 operator +(int2 a, int2 b) => new int2(a.x + b.x, a.y + b.y);
-        public static int2 operator -(int2 a, int2 b) => new int2(a.x - b.x, a.y - b.y);
-        public static int2 operator *(int2 a, int2 b) => new int2(a.x * b.x, a.y * b.y);
-        public static int2 operator /(int2 a, int2 b) => new int2(a.x / b.x, a.y / b.y);
-        public static int2 operator %(int2 a, int2 b) => new int2(a.x % b.x, a.y % b.y);
-        public static int2 operator -(int2 a) => new int2(-a.x, -a.y);
 
         public bool Equals(int2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is int2 v && Equals(v);
@@ -38,23 +27,12 @@ namespace Unity.Mathematics
     {
         public int x, y, z;
         public int3(int x, int y, int z) { this.x = x; this.y = y; this.z = z; }
-        public int3(int v) : this(v, v, v) { }
 
         public int this[int i]
         {
             get => i switch { 0 => x, 1 => y, 2 => z, _ => throw new IndexOutOfRangeException() };
             set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); }
         }
-
-        public static implicit operator int3(int v) => new int3(v);
-        public static explicit operator int3(float3 v) => new int3((int)v.x, (int)v.y, (int)v.z);
-
-        public static int3 operator +(int3 a, int3 b) => new int3(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static int3 operator -(int3 a, int3 b) => new int3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static int3 operator *(int3 a, int3 b) => new int3(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static int3 operator /(int3 a, int3 b) => new int3(a.x / b.x, a.y / b.y, a.z / b.z);
-        public static int3 operator %(int3 a, int3 b) => new int3(a.x % b.x, a.y % b.y, a.z % b.z);
-        public static int3 operator -(int3 a) => new int3(-a.x, -a.y, -a.z);
 
         public bool Equals(int3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is int3 v && Equals(v);
@@ -82,14 +60,8 @@ namespace Unity.Mathematics
         }
 
         public static implicit operator int4(int v) => new int4(v);
-        public static explicit operator int4(float4 v) => new int4((int)v.x, (int)v.y, (int)v.z, (int)v.w);
 
         public static int4 operator +(int4 a, int4 b) => new int4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-        public static int4 operator -(int4 a, int4 b) => new int4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
-        public static int4 operator *(int4 a, int4 b) => new int4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
-        public static int4 operator /(int4 a, int4 b) => new int4(a.x / b.x, a.y / b.y, a.z / b.z, a.w / b.w);
-        public static int4 operator %(int4 a, int4 b) => new int4(a.x % b.x, a.y % b.y, a.z % b.z, a.w % b.w);
-        public static int4 operator -(int4 a) => new int4(-a.x, -a.y, -a.z, -a.w);
 
         public bool Equals(int4 o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override bool Equals(object o) => o is int4 v && Equals(v);

@@ -122,7 +122,6 @@ namespace UnityEngine.UIElements
 
     public class TextField : BaseField<string>
     {
-        public TextField() : this(null) { }
         public TextField(string label) : base(label) => SetValueWithoutNotify(string.Empty);
     }
 

@@ -102,8 +102,6 @@ namespace UnityEngine.UIElements
     public class VisualElementStyleSheetSet
     {
         readonly List<StyleSheet> m_Sheets = new List<StyleSheet>();
-        public int count => m_Sheets.Count;
-        public StyleSheet this[int index] => m_Sheets[index];
 
         public void Add(StyleSheet styleSheet)
         {

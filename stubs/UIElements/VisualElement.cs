@@ -7,7 +7,6 @@ namespace UnityEngine.UIElements
 {
     public interface IEventHandler
     {
-        void SendEvent(EventBase e);
     }
 
     /// <summary>
@@ -28,7 +27,6 @@ namespace UnityEngine.UIElements
             readonly VisualElement m_Owner;
             internal Hierarchy(VisualElement owner) => m_Owner = owner;
 
-            public VisualElement parent => m_Owner.m_Parent;
             public int childCount => m_Owner.m_Children.Count;
             public VisualElement this[int index] => m_Owner.m_Children[index];
             public IEnumerable<VisualElement> Children() => m_Owner.m_Children.AsReadOnly();

@@ -11,8 +11,6 @@ namespace UnityEngine
         public bool Equals(Vector2 o) => x == o.x && y == o.y;
         public override bool Equals(object o) => o is Vector2 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y);
-        public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
-        public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
         public override string ToString() => $"({x}, {y})";
     }
 
@@ -24,8 +22,6 @@ namespace UnityEngine
         public bool Equals(Vector3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public static bool operator ==(Vector3 a, Vector3 b) => a.Equals(b);
-        public static bool operator !=(Vector3 a, Vector3 b) => !a.Equals(b);
         public override string ToString() => $"({x}, {y}, {z})";
     }
 
@@ -37,8 +33,6 @@ namespace UnityEngine
         public bool Equals(Vector4 o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override bool Equals(object o) => o is Vector4 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-        public static bool operator ==(Vector4 a, Vector4 b) => a.Equals(b);
-        public static bool operator !=(Vector4 a, Vector4 b) => !a.Equals(b);
         public override string ToString() => $"({x}, {y}, {z}, {w})";
     }
 }
