@@ -82,8 +82,7 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         }
         else
         {
-            // Instance is set before the null-data check, so a failed construction still leaves it
-            // set.
+            // Instance is set before the null-data check, which clears it again on failure.
             Instance = this;
         }
 
@@ -91,6 +90,7 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
 
         if (_noiseData == null)
         {
+            Instance = null;
             throw new InvalidOperationException("CurrentNoiseData is null. Please set a valid NoiseData before using BenchmarkUI.");
         }
 
@@ -679,6 +679,8 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         _noiseComputer.Dispose();
         // The material helper is cleaned up after the compute handler that may write to it.
         _noiseToMat?.OnDestroy();
+        // A scene loaded again builds its own benchmark screen.
+        Instance = null;
     }
 
 }

@@ -40,9 +40,8 @@ public abstract class ComputeCPUNoiseDataJobsBase : ComputeNoiseBase
 
         if (!_resultNativeArray.IsCreated || sizeChanged)
         {
-            // Disposing a default NativeArray is only reached when IsCreated is false, which this
-            // branch also covers.
-            _resultNativeArray.Dispose();
+            // The first update finds the array not yet created, with nothing to dispose.
+            if (_resultNativeArray.IsCreated) _resultNativeArray.Dispose();
             _resultNativeArray = new NativeArray<float>(_result.Length, Allocator.Persistent);
         }
 

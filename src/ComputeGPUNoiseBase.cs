@@ -48,10 +48,12 @@ public abstract class ComputeGPUNoiseBase : ComputeNoiseBase
 
     protected void UpdateResultsBuffer()
     {
-        // Only a warning is logged; execution continues to create a buffer with a count of zero.
+        // A ComputeBuffer cannot have a count of zero, so an empty result keeps the buffers as
+        // they are.
         if (_result.Length == 0)
         {
             Debug.LogWarning("Result array is empty. Cannot update GPU buffers.");
+            return;
         }
         
         ResultsBuffer?.Dispose();

@@ -48,9 +48,9 @@ public static class DynamicUIBuilder
 
     /// <summary>
     /// Same layout as GetObjectUI but added into an existing element, which is how list items nest
-    /// their own fields recursively.
+    /// their own fields recursively; onChanged runs after each change is written into target.
     /// </summary>
-    public static void BuildObjectUI(this VisualElement root, object target)
+    public static void BuildObjectUI(this VisualElement root, object target, Action onChanged = null)
     {
         var title = new Label(target.GetType().Name);
         title.AddToClassList("title");
@@ -68,14 +68,14 @@ public static class DynamicUIBuilder
                 }
                 else
                 {
-                    CreateSimpleField(scroll, target, f, name);
+                    CreateSimpleField(scroll, target, f, name, onChanged);
                 }
             }
         }
         root.Add(scroll);
     }
 
-    private static void CreateSimpleField(VisualElement parent, object target, FieldInfo field, string fieldName)
+    private static void CreateSimpleField(VisualElement parent, object target, FieldInfo field, string fieldName, Action onChanged = null)
     {
         Type type = field.FieldType;
         
@@ -85,7 +85,7 @@ public static class DynamicUIBuilder
         if (type == typeof(string))
         {
             var t = new TextField(fieldName) { value = (string)field.GetValue(target) };
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
             parent.Add(t);
         }
 
@@ -96,7 +96,7 @@ public static class DynamicUIBuilder
             if (r == null)
             {
                 var intField = new IntegerField(fieldName, 1000) { value = (int)field.GetValue(target) };
-                intField.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+                intField.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
                 parent.Add(intField);
             }
             
@@ -110,7 +110,7 @@ public static class DynamicUIBuilder
                     value = (int)field.GetValue(target),
                     showInputField = true
                 };
-                rf.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+                rf.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
                 parent.Add(rf);
             }
 
@@ -118,19 +118,19 @@ public static class DynamicUIBuilder
         {
             Debug.Log(field);
             var t = new Int2Field(fieldName){value = (int2)field.GetValue(target)};
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
             parent.Add(t);
         }
         else if (type == typeof(int3))
         {
             var t = new Int3Field(fieldName){value = (int3)field.GetValue(target)};
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
             parent.Add(t);
         }
         else if (type == typeof(int4))
         {
             var t = new Int4Field(fieldName){value = (int4)field.GetValue(target)};
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
             parent.Add(t);
         }
         else if (type == typeof(float))
@@ -140,7 +140,7 @@ public static class DynamicUIBuilder
             if (r == null)
             {
                 var floatField = new FloatField(fieldName, 1000) { value = (float)field.GetValue(target) };
-                floatField.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+                floatField.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
                 parent.Add(floatField);
             }
             
@@ -152,7 +152,7 @@ public static class DynamicUIBuilder
                     value = (float)field.GetValue(target),
                     showInputField = true
                 };
-                rf.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+                rf.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
                 parent.Add(rf);
             }
         }
@@ -162,25 +162,25 @@ public static class DynamicUIBuilder
             var t = new Vector2Field(fieldName){ value = (float2)field.GetValue(target)};
             // Vector2Field yields a Vector2, so it is cast back to float2 before SetValue; without
             // the cast SetValue would throw on the type mismatch.
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, (float2)(evt.newValue)));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, (float2)(evt.newValue)); onChanged?.Invoke(); });
             parent.Add(t);
         } else if (type == typeof(float3)) 
         {
             var t = new Vector3Field(fieldName){ value = (float3)field.GetValue(target)};
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, (float3)(evt.newValue)));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, (float3)(evt.newValue)); onChanged?.Invoke(); });
             parent.Add(t);
         }
         else if (type == typeof(float4))
             {
                 var t = new Vector4Field(fieldName){ value = (float4)field.GetValue(target)};
-                t.RegisterValueChangedCallback(evt => field.SetValue(target, (float4)(evt.newValue)));
+                t.RegisterValueChangedCallback(evt => { field.SetValue(target, (float4)(evt.newValue)); onChanged?.Invoke(); });
                 parent.Add(t);
             }
 
         else if (type == typeof(bool))
         {
             var t = new Toggle(fieldName) { value = (bool)field.GetValue(target) };
-            t.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+            t.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
             parent.Add(t);
         }
 
@@ -188,7 +188,7 @@ public static class DynamicUIBuilder
             // EnumField needs a boxed Enum for its initial value so it can discover the enum type
             // and its names.
             var enumField = new EnumField(fieldName, (Enum)field.GetValue(target));
-            enumField.RegisterValueChangedCallback(evt => field.SetValue(target, evt.newValue));
+            enumField.RegisterValueChangedCallback(evt => { field.SetValue(target, evt.newValue); onChanged?.Invoke(); });
             parent.Add(enumField);
         }
         else
@@ -301,8 +301,10 @@ public static class DynamicUIBuilder
         item.Add(row);
 
         // The item's own fields are edited in place through the same reflection builder, so nested
-        // lists recurse.
-        BuildObjectUI(item, list[index]);
+        // lists recurse. A struct item is edited in one boxed copy, which is stored back into the
+        // list after each change.
+        object value = list[index];
+        BuildObjectUI(item, value, () => list[index] = value);
         
         return item;
     }

@@ -39,6 +39,8 @@ public partial class Int4Field : VisualElement, INotifyValueChanged<int4>
         get => _value;
         set
         {
+            // w is always 1, so the event and the stored value agree on it.
+            value.w = 1;
             // Returning early on an equal value stops a change event from firing when a clamped
             // entry leaves the vector as it was.
             if (_value.Equals(value)) return;

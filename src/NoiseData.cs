@@ -24,7 +24,6 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
     [Range(1, 4)]
     private int _dimensions = 2;
 
-    [Range(1, 4)]
     public int Dimensions
     {
         get => _dimensions;

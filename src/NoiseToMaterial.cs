@@ -28,6 +28,8 @@ public class NoiseToMaterial : MonoBehaviour
 
     public void UpdateResultBuffer(ComputeBuffer resultsBuffer)
     {
+        // A buffer this helper made from an array is released before it is replaced.
+        if (_bufferOwned) _resultsBuffer?.Dispose();
         _resultsBuffer = resultsBuffer;
         // A buffer passed in belongs to the caller, so it is marked as not owned and must not be
         // disposed here.

@@ -301,9 +301,8 @@ public static class ProcessNoiseFilter
             scalecounter *= noiseFilter.Lacunarity;
             amplitudecounter *= noiseFilter.Persistance;
         }
-        // Zero Octaves leaves sumdamper at 0, and this divides by zero; the 3D overload guards
-        // against it.
-        sum /= sumdamper;
+        // Zero Octaves returns 0 here and skips the division.
+        sum = sumdamper > 0 ? sum / sumdamper : sum;
 
         //Post process noise data and return results
         return ProcessNoiseData.PostProcess(sum, noiseFilter.RidgeInvPowNorm, noiseFilter.PowAmount);
@@ -374,8 +373,8 @@ public static class ProcessNoiseFilter
             amplitudeCounter *= noiseFilter.Persistance;
         }
 
-        // Unguarded: zero Octaves divides by zero.
-        sum /= sumDamper;
+        // Zero Octaves returns 0 here and skips the division.
+        sum = sumDamper > 0 ? sum / sumDamper : sum;
 
         //Post process noise data and return results
         return ProcessNoiseData.PostProcess(sum, noiseFilter.RidgeInvPowNorm, noiseFilter.PowAmount);
@@ -410,8 +409,8 @@ public static class ProcessNoiseFilter
             amplitudecounter *= noiseFilter.Lacunarity;
             scalecounter *= noiseFilter.Persistance;
         }
-        // Unguarded: zero Octaves divides by zero.
-        sum /= sumdamper;
+        // Zero Octaves returns 0 here and skips the division.
+        sum = sumdamper > 0 ? sum / sumdamper : sum;
 
         //Post process noise data and return results
         return ProcessNoiseData.PostProcess(sum, noiseFilter.RidgeInvPowNorm, noiseFilter.PowAmount);

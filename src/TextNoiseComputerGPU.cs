@@ -52,9 +52,9 @@ public class TextNoiseComputerGPU
 
     public void Compute()
     {
-        // Nothing is dispatched until a texture colour buffer exists, which means OnTextureUpdate
-        // must be called before results appear.
-        if(_textureColorsBuffer == null || !_textureColorsBuffer.IsValid())
+        // Nothing is dispatched until both a texture colour buffer and the result buffers exist,
+        // so OnTextureUpdate and OnNoiseUpdate must both be called before results appear.
+        if(_textureColorsBuffer == null || !_textureColorsBuffer.IsValid() || ColorsBuffer == null)
         {
             return;
         }

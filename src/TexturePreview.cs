@@ -128,8 +128,8 @@ public partial class TexturePreview : VisualElement, IToggleable, IDisposable
 
     public void Show()
     {
-        // Without a target the preview has nowhere to draw, so Show returns early. Toggle has
-        // already flipped Visible by then, so the flag can disagree with what is on screen.
+        // Without a target the preview has nowhere to draw, so Show returns early and Visible
+        // stays false.
         if(Target == null) return;
 
         Visible = true;
@@ -146,7 +146,7 @@ public partial class TexturePreview : VisualElement, IToggleable, IDisposable
     {
         Visible = false;
 
-        // Hide removes the image without first checking that it is a child.
+        // Toggle calls Hide only after Show has added the image.
         Remove(_textImage);
 
         _toggleBtn.text = "Show Texture Preview";
@@ -155,10 +155,8 @@ public partial class TexturePreview : VisualElement, IToggleable, IDisposable
 
     public bool Toggle()
     {
-        Visible = !Visible;
-
-
-        if (Visible)
+        // Show and Hide set Visible themselves, so it follows what is on screen.
+        if (!Visible)
             Show();
         else
             Hide();

@@ -63,14 +63,14 @@ public class UIManager : MonoBehaviour, INoiseGetter
         
         _root.Add(col);
 
-        // Saved noises are loaded before the current noise is chosen; any noise left from before
-        // is disposed first.
+        // Saved noises are loaded before the current noise is chosen. A default noise left from an
+        // earlier scene is disposed and built anew for this scene's panels; the loaded noises of
+        // that scene were disposed by its OnDestroy.
         LoadNoisesFromFiles();
         
-        CurrentNoiseData?.Dispose();
+        DefaultNoiseData?.Dispose();
 
-        if(DefaultNoiseData == null)
-            DefaultNoiseData = new NoiseData();
+        DefaultNoiseData = new NoiseData();
 
         CurrentNoiseData = DefaultNoiseData;
 
@@ -95,6 +95,8 @@ public class UIManager : MonoBehaviour, INoiseGetter
 
     void OnDestroy()
     {
+        // A second instance that destroyed itself in Start leaves the first one's state alone.
+        if (Instance != this) return;
         // Loaded noises are disposed here; the default noise is not held in this dictionary.
         foreach (var nd in Noises.Values)
         {

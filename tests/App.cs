@@ -22,6 +22,15 @@ public static class App
     }
 
     /// <summary>
+    /// Destroys the scene and builds it again, as a scene load does; static state stays.
+    /// </summary>
+    public static void Reload()
+    {
+        UnityEngine.Object.Destroy(Host.Scene);
+        _host = Host.Start();
+    }
+
+    /// <summary>
     /// Closes whatever screens an earlier test left open, through the main buttons.
     /// </summary>
     public static void CloseScreens()

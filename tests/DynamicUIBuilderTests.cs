@@ -11,6 +11,8 @@ public class DynamicUIBuilderTests
 
     public class Item { public string name = "new"; public int count = 1; }
 
+    public struct Point { public int px; }
+
     public class Target
     {
         public string text = "hi";
@@ -27,6 +29,7 @@ public class DynamicUIBuilderTests
         public bool flag = true;
         public Mode mode = Mode.B;
         public List<Item> items = new List<Item>();
+        public List<Point> points = new List<Point>();
         public double unsupported = 2;
         [SerializeField] private int hidden = 9;
         public int Hidden => hidden;
@@ -100,5 +103,10 @@ public class DynamicUIBuilderTests
         Click(ui, "✖", 0);
         Assert.Equal("second", Assert.Single(t.items).name);
         Assert.Single(All(ui).OfType<TextField>().Where(f => f.label == "name"));
+
+        // A struct item's edits are stored back into the list.
+        Click(ui, "Add points");
+        F<IntegerField>(ui, "px").value = 5;
+        Assert.Equal(5, Assert.Single(t.points).px);
     }
 }

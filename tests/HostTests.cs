@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
+using UnityEngine.UIElements;
 using Xunit;
 
 [Collection("App")]
@@ -20,6 +22,28 @@ public class HostTests
         printed += App.Run("click Texture Editor");
         Assert.True(UIManager.RightPanel.Contains(UIManager.TextureEditorUI));
         Assert.False(UIManager.RightPanel.Contains(UIManager.BenchmarkUI));
+        Assert.DoesNotContain("Exception", printed);
+    }
+
+    [Fact]
+    public void SecondManagerLeavesTheFirstAloneAndAReloadedSceneWorks()
+    {
+        App.CloseScreens();
+        var first = UIManager.Instance;
+        var second = new GameObject("UI 2");
+        second.AddComponent<UIDocument>();
+        second.AddComponent<UIManager>();
+        second.SendMessage("Start");
+        Assert.Same(first, UIManager.Instance);
+        Assert.Same(UIManager.BenchmarkUI, BenchmarkUI.Instance);
+
+        App.Reload();
+        Assert.NotSame(first, UIManager.Instance);
+        Assert.Same(UIManager.CurrentNoiseData, UIManager.DefaultNoiseData);
+        string printed = App.Run("click Noise Editor", "click Benchmark");
+        Assert.True(UIManager.LeftPanel.Contains(UIManager.CurrentNoiseData));
+        Assert.True(UIManager.RightPanel.Contains(UIManager.BenchmarkUI));
+        Assert.Contains("Label \"Noise Editor: Default\"", App.Run("print"));
         Assert.DoesNotContain("Exception", printed);
     }
 

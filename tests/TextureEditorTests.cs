@@ -86,6 +86,11 @@ public class TextureEditorTests
         Assert.Null(Ed.TexturePreview.Q<Image>());
         Assert.Equal(0, material.GetInt("_showNormals"));
         Assert.DoesNotContain("Exception", printed);
+
+        // With the editor closed the preview has no target: toggling shows nothing and stays hidden.
+        App.CloseScreens();
+        Assert.False(Ed.TexturePreview.Toggle());
+        Assert.False(Ed.TexturePreview.Toggle());
     }
 
     [Fact]

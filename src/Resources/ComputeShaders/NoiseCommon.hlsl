@@ -307,7 +307,7 @@ float processNoiseFilter(float4 pos, NoiseFilterS nf, float4 nd_offset)
         scalecounter *= nf.Lacunarity;
         amplitudecounter *= nf.Persistance;
     }
-    sum /= sumdamper;
+    sum = sumdamper > 0.0 ? sum / sumdamper : sum;
     return PostProcess(sum, nf.RidgeInvPowNorm, nf.PowAmount);
 }
 
@@ -347,7 +347,7 @@ float processNoiseFilter(float2 pos, NoiseFilterS nf, float2 nd_offset)
         poworker *= nf.Lacunarity;
         amplitudeCounter *= nf.Persistance;
     }
-    sum /= sumDamper;
+    sum = sumDamper > 0.0 ? sum / sumDamper : sum;
     return PostProcess(sum, nf.RidgeInvPowNorm, nf.PowAmount);
 }
 
@@ -368,7 +368,7 @@ float processNoiseFilter(float pos, NoiseFilterS nf, float nd_offset)
         amplitudecounter *= nf.Lacunarity;
         scalecounter *= nf.Persistance;
     }
-    sum /= sumdamper;
+    sum = sumdamper > 0.0 ? sum / sumdamper : sum;
     return PostProcess(sum, nf.RidgeInvPowNorm, nf.PowAmount);
 }
 
