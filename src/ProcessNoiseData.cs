@@ -10,7 +10,7 @@ public static class ProcessNoiseData
 {
     /// <summary>
     /// Maps a flat thread index to grid coordinates, x fastest. With resolution (4,3,2) and
-    /// dimensions 3, thread 17 gives x=1, y=1 (17/4=4, 4%3), z=0 (4/3=1, 1%2=1), so (1,1,1). Lower
+    /// dimensions 3, thread 17 gives x=1, y=1 (17/4=4, 4%3), z=1 (4/3=1, 1%2), so (1,1,1). Lower
     /// axes stay 0 when dimensions is 1 or 2.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -83,9 +83,9 @@ public static class ProcessNoiseData
                     break;
             }
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
-            // ApplicationType 0 adds the filter; any other value scales the running total by (1 +
+            // An additive filter adds its value; any other type scales the running total by (1 +
             // value), so a multiplicative filter first in the list leaves the total at 0.
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 DomainWarpValue += tempNoiseValue;
             }
@@ -128,7 +128,7 @@ public static class ProcessNoiseData
             tempDampener += nfArray[filterIndex].Amplitude;
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
 
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 resultNoise += tempNoiseValue;
             }
@@ -184,7 +184,7 @@ public static class ProcessNoiseData
                     break;
             }
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 DomainWarpValue += tempNoiseValue;
             }
@@ -223,7 +223,7 @@ public static class ProcessNoiseData
             tempDampener += nfArray[filterIndex].Amplitude;
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
 
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 resultNoise += tempNoiseValue;
             }

@@ -77,7 +77,7 @@ public static class ProcessNoiseDataBurst
                     break;
             }
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 DomainWarpValue += tempNoiseValue;
             }
@@ -120,7 +120,7 @@ public static class ProcessNoiseDataBurst
             tempDampener += nfArray[filterIndex].Amplitude;
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
 
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 resultNoise += tempNoiseValue;
             }
@@ -176,7 +176,7 @@ public static class ProcessNoiseDataBurst
                     break;
             }
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 DomainWarpValue += tempNoiseValue;
             }
@@ -215,7 +215,7 @@ public static class ProcessNoiseDataBurst
             tempDampener += nfArray[filterIndex].Amplitude;
             tempNoiseValue *= nfArray[filterIndex].Amplitude;
 
-            if (nfArray[filterIndex].ApplicationType == 0)
+            if (nfArray[filterIndex].ApplicationType == (uint)ENoiseApplication.Additive)
             {
                 resultNoise += tempNoiseValue;
             }

@@ -15,28 +15,28 @@ public static class ProcessNoiseFilter
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static float evaluate(float4 sample, uint noiseType, uint cellReturnType = 0, float jitter = 1)
     {
-        // Noise type 0 is cnoise, 1 is snoise, 2 is worley3; any other value returns 0.
+        // Perlin is cnoise, Simplex is snoise and Cell is worley3; any other type returns 0.
         float3 tempWorley3 = new float3(0, 0, 0);
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Lygia.cnoise(sample);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Lygia.snoise(sample);
-            case 2:
+            case (uint)ENoiseType.Cell:
                 // worley3 takes three axes, so w is added to each axis and not sampled as a fourth
                 // dimension.
                 tempWorley3 = Lygia.worley3(sample.xyz + sample.w, jitter);
                 // Moves worley output from 0..1 to -1..1 to match the signed range of the other
-                // noise types. Cell return type 0 takes z, 1 takes x and 2 takes y.
+                // noise types.
                 tempWorley3 = tempWorley3 * 2 - 1;
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return tempWorley3.z;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return tempWorley3.x;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return tempWorley3.y;
                     default:
                         return 0;
@@ -47,7 +47,7 @@ public static class ProcessNoiseFilter
     }
 
     /// <summary>
-    /// The Unity path has no jitter, and cell types 0 and 1 both return cellular().x, so type 0
+    /// The Unity path has no jitter, and Tile and Distance1 both return cellular().x, so Tile
     /// differs from the Lygia path.
     /// </summary>
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -55,19 +55,19 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Unity.Mathematics.noise.cnoise(sample);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Unity.Mathematics.noise.snoise(sample);
-            case 2:
+            case (uint)ENoiseType.Cell:
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         // cellular output is moved from 0..1 to -1..1.
                         return Unity.Mathematics.noise.cellular(sample.xyz + sample.w).x * 2 - 1;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return Unity.Mathematics.noise.cellular(sample.xyz + sample.w).x * 2 - 1;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return Unity.Mathematics.noise.cellular(sample.xyz + sample.w).y * 2 - 1;
                     default:
                         return 0;
@@ -89,20 +89,20 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Lygia.cnoise(sample);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Lygia.snoise(sample);
-            case 2:
+            case (uint)ENoiseType.Cell:
                 var temp = Lygia.worley3(sample, jitter);
                 temp = temp * 2 - 1;
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return temp.z;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return temp.x;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return temp.y;
                     default:
                         return 0;
@@ -118,18 +118,18 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Unity.Mathematics.noise.cnoise(sample);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Unity.Mathematics.noise.snoise(sample);
-            case 2:
+            case (uint)ENoiseType.Cell:
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return Unity.Mathematics.noise.cellular(sample).x * 2 - 1;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return Unity.Mathematics.noise.cellular(sample).x * 2 - 1;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return Unity.Mathematics.noise.cellular(sample).y * 2 - 1;
                     default:
                         return 0;
@@ -151,21 +151,21 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Lygia.cnoise(sample);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Lygia.snoise(sample);
-            case 2: //worley3 calcs between 3d, but on 2D sample, only uses xy, so shouldn't have impact
+            case (uint)ENoiseType.Cell: //worley3 calcs between 3d, but on 2D sample, only uses xy, so shouldn't have impact
                 // A 2D sample is passed to worley3, so only the xy plane varies.
                 var temp = Lygia.worley3(sample, jitter);
                 temp = temp * 2 - 1;
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return temp.z;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return temp.x;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return temp.y;
                     default:
                         return 0;
@@ -180,18 +180,18 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Unity.Mathematics.noise.cnoise(sample);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Unity.Mathematics.noise.snoise(sample);
-            case 2:
+            case (uint)ENoiseType.Cell:
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return Unity.Mathematics.noise.cellular(sample).x * 2 - 1;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return Unity.Mathematics.noise.cellular(sample).x * 2 - 1;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return Unity.Mathematics.noise.cellular(sample).y * 2 - 1;
                     default:
                         return 0;
@@ -213,23 +213,23 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 // 1D samples along the diagonal (s,s) of the 2D noise, since these noise functions
                 // take at least two axes.
                 float2 temp = new float2(sample, sample);
                 return Lygia.cnoise(temp);
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Lygia.snoise(new float2(sample, sample));
-            case 2: //worley3 calcs between 3d, but on 2D sample, only uses xy, so shouldn't have impact
+            case (uint)ENoiseType.Cell: //worley3 calcs between 3d, but on 2D sample, only uses xy, so shouldn't have impact
                 var temp2 = Lygia.worley3(new float2(sample, sample), jitter);
                 temp2 = temp2 * 2 - 1;
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return temp2.z;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return temp2.x;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return temp2.y;
                     default:
                         return 0;
@@ -244,18 +244,18 @@ public static class ProcessNoiseFilter
     {
         switch (noiseType) //currently one of three
         {
-            case 0:
+            case (uint)ENoiseType.Perlin:
                 return Unity.Mathematics.noise.cnoise(new float2(sample, sample));
-            case 1:
+            case (uint)ENoiseType.Simplex:
                 return Unity.Mathematics.noise.snoise(new float2(sample, sample));
-            case 2:
+            case (uint)ENoiseType.Cell:
                 switch (cellReturnType)
                 {
-                    case 0:
+                    case (uint)ECellReturnType.Tile:
                         return Unity.Mathematics.noise.cellular(math.float2(sample)).x * 2 - 1;
-                    case 1:
+                    case (uint)ECellReturnType.Distance1:
                         return Unity.Mathematics.noise.cellular(math.float2(sample)).x * 2 - 1;
-                    case 2:
+                    case (uint)ECellReturnType.Distance2:
                         return Unity.Mathematics.noise.cellular(math.float2(sample)).y * 2 - 1;
                     default:
                         return 0;
@@ -273,15 +273,15 @@ public static class ProcessNoiseFilter
     /// </summary>
     public static float processNoiseFilter(float4 pos, NoiseFilterS noiseFilter, float4 nd_offset, bool usingUnity)
     {
-        float scalecounter = 1, amplitudecounter = 1;
-        float tempscale = noiseFilter.Frequency;
-        float sumdamper = 0, sum = 0;
+        float offsetCounter = 1, amplitudeCounter = 1;
+        float scaleCounter = noiseFilter.Frequency;
+        float sumDamper = 0, sum = 0;
 
         for (uint i = 0; i < noiseFilter.Octaves; i++)
         {
             // The offset term grows with lacunarity each octave, so octaves drift apart as well as
             // shrink; the per-octave seed (Seed + i) also gives each octave its own shift.
-            float4 position = pos / noiseFilter.Scale * tempscale + (noiseFilter.Offset + nd_offset + Lygia.random4(noiseFilter.Seed + i) * 100) * scalecounter;
+            float4 position = pos / noiseFilter.Scale * scaleCounter + (noiseFilter.Offset + nd_offset + Lygia.random4(noiseFilter.Seed + i) * 100) * offsetCounter;
 
 
             float temp = 0;
@@ -294,15 +294,15 @@ public static class ProcessNoiseFilter
                 temp = evaluate(position, noiseFilter.NoiseType, noiseFilter.CellReturnType, noiseFilter.Jitter);
             }
 
-            sum += temp * amplitudecounter;
+            sum += temp * amplitudeCounter;
 
-            sumdamper += amplitudecounter;
-            tempscale *= noiseFilter.Lacunarity;
-            scalecounter *= noiseFilter.Lacunarity;
-            amplitudecounter *= noiseFilter.Persistance;
+            sumDamper += amplitudeCounter;
+            scaleCounter *= noiseFilter.Lacunarity;
+            offsetCounter *= noiseFilter.Lacunarity;
+            amplitudeCounter *= noiseFilter.Persistance;
         }
         // Zero Octaves returns 0 here and skips the division.
-        sum = sumdamper > 0 ? sum / sumdamper : sum;
+        sum = sumDamper > 0 ? sum / sumDamper : sum;
 
         //Post process noise data and return results
         return ProcessNoiseData.PostProcess(sum, noiseFilter.RidgeInvPowNorm, noiseFilter.PowAmount);
@@ -312,13 +312,12 @@ public static class ProcessNoiseFilter
     {
         float amplitudeCounter = 1;
         float scaleCounter = noiseFilter.Frequency;
-        float poworker = 1;
+        float offsetCounter = 1;
         float sumDamper = 0f, sum = 0f;
 
         for (uint i = 0; i < noiseFilter.Octaves; i++)
         {
-            // poworker scales the offset the same way scalecounter does in the 4D overload.
-            float3 position = pos / noiseFilter.Scale.xyz * scaleCounter + (noiseFilter.Offset.xyz + nd_offset + Lygia.random3(noiseFilter.Seed + i) * 100) * poworker;
+            float3 position = pos / noiseFilter.Scale.xyz * scaleCounter + (noiseFilter.Offset.xyz + nd_offset + Lygia.random3(noiseFilter.Seed + i) * 100) * offsetCounter;
 
             float temp = 0;
             if (usingUnity)
@@ -333,7 +332,7 @@ public static class ProcessNoiseFilter
 
             sumDamper += amplitudeCounter;
             scaleCounter *= noiseFilter.Lacunarity;
-            poworker *= noiseFilter.Lacunarity;
+            offsetCounter *= noiseFilter.Lacunarity;
             amplitudeCounter *= noiseFilter.Persistance;
         }
 
@@ -348,12 +347,12 @@ public static class ProcessNoiseFilter
     {
         float amplitudeCounter = 1f;
         float scaleCounter = noiseFilter.Frequency;
-        float poworker = 1;
+        float offsetCounter = 1;
         float sumDamper = 0f, sum = 0f;
 
         for (uint i = 0; i < noiseFilter.Octaves; i++)
         {
-            float2 position = pos / noiseFilter.Scale.xy * scaleCounter + (noiseFilter.Offset.xy + nd_offset + Lygia.random2(noiseFilter.Seed + i) * 100) * poworker;
+            float2 position = pos / noiseFilter.Scale.xy * scaleCounter + (noiseFilter.Offset.xy + nd_offset + Lygia.random2(noiseFilter.Seed + i) * 100) * offsetCounter;
 
             float temp = 0;
             if (usingUnity)
@@ -369,7 +368,7 @@ public static class ProcessNoiseFilter
 
             sumDamper += amplitudeCounter;
             scaleCounter *= noiseFilter.Lacunarity;
-            poworker *= noiseFilter.Lacunarity;
+            offsetCounter *= noiseFilter.Lacunarity;
             amplitudeCounter *= noiseFilter.Persistance;
         }
 
@@ -383,15 +382,13 @@ public static class ProcessNoiseFilter
     public static float processNoiseFilter(float pos, NoiseFilterS noiseFilter, float nd_offset, bool usingUnity)
     {
 
-        float scalecounter = 1, amplitudecounter = 1;
-        float tempscale = noiseFilter.Frequency;
-        float sumdamper = 0, sum = 0;
+        float amplitudeCounter = 1, offsetCounter = 1;
+        float scaleCounter = noiseFilter.Frequency;
+        float sumDamper = 0, sum = 0;
 
         for (uint i = 0; i < noiseFilter.Octaves; i++)
         {
-            // Roles are named differently here: amplitudecounter grows by Lacunarity and scales
-            // the offset, while scalecounter shrinks by Persistance and is the octave weight.
-            float position = pos / noiseFilter.Scale.x * tempscale + (noiseFilter.Offset.x + nd_offset + Lygia.random(noiseFilter.Seed + i) * 100) * amplitudecounter;
+            float position = pos / noiseFilter.Scale.x * scaleCounter + (noiseFilter.Offset.x + nd_offset + Lygia.random(noiseFilter.Seed + i) * 100) * offsetCounter;
 
             float temp = 0;
             if (usingUnity)
@@ -403,14 +400,14 @@ public static class ProcessNoiseFilter
                 temp = evaluate(position, noiseFilter.NoiseType, noiseFilter.CellReturnType, noiseFilter.Jitter);
             }
 
-            sum += temp * scalecounter;
-            sumdamper += scalecounter;
-            tempscale *= noiseFilter.Lacunarity;
-            amplitudecounter *= noiseFilter.Lacunarity;
-            scalecounter *= noiseFilter.Persistance;
+            sum += temp * amplitudeCounter;
+            sumDamper += amplitudeCounter;
+            scaleCounter *= noiseFilter.Lacunarity;
+            offsetCounter *= noiseFilter.Lacunarity;
+            amplitudeCounter *= noiseFilter.Persistance;
         }
         // Zero Octaves returns 0 here and skips the division.
-        sum = sumdamper > 0 ? sum / sumdamper : sum;
+        sum = sumDamper > 0 ? sum / sumDamper : sum;
 
         //Post process noise data and return results
         return ProcessNoiseData.PostProcess(sum, noiseFilter.RidgeInvPowNorm, noiseFilter.PowAmount);

@@ -294,20 +294,20 @@ float evaluate(float samplePos, uint noiseType, uint cellReturnType, float jitte
 
 float processNoiseFilter(float4 pos, NoiseFilterS nf, float4 nd_offset)
 {
-    float scalecounter = 1.0, amplitudecounter = 1.0;
-    float tempscale = nf.Frequency;
-    float sumdamper = 0.0, sum = 0.0;
+    float offsetCounter = 1.0, amplitudeCounter = 1.0;
+    float scaleCounter = nf.Frequency;
+    float sumDamper = 0.0, sum = 0.0;
     for (uint i = 0; i < nf.Octaves; i++)
     {
-        float4 position = pos / nf.Scale * tempscale + (nf.Offset + nd_offset + random4((float)(nf.Seed + i)) * 100.0) * scalecounter;
+        float4 position = pos / nf.Scale * scaleCounter + (nf.Offset + nd_offset + random4((float)(nf.Seed + i)) * 100.0) * offsetCounter;
         float temp = evaluate(position, nf.NoiseType, nf.CellReturnType, nf.Jitter);
-        sum += temp * amplitudecounter;
-        sumdamper += amplitudecounter;
-        tempscale *= nf.Lacunarity;
-        scalecounter *= nf.Lacunarity;
-        amplitudecounter *= nf.Persistance;
+        sum += temp * amplitudeCounter;
+        sumDamper += amplitudeCounter;
+        scaleCounter *= nf.Lacunarity;
+        offsetCounter *= nf.Lacunarity;
+        amplitudeCounter *= nf.Persistance;
     }
-    sum = sumdamper > 0.0 ? sum / sumdamper : sum;
+    sum = sumDamper > 0.0 ? sum / sumDamper : sum;
     return PostProcess(sum, nf.RidgeInvPowNorm, nf.PowAmount);
 }
 
@@ -315,16 +315,16 @@ float processNoiseFilter(float3 pos, NoiseFilterS nf, float3 nd_offset)
 {
     float amplitudeCounter = 1.0;
     float scaleCounter = nf.Frequency;
-    float poworker = 1.0;
+    float offsetCounter = 1.0;
     float sumDamper = 0.0, sum = 0.0;
     for (uint i = 0; i < nf.Octaves; i++)
     {
-        float3 position = pos / nf.Scale.xyz * scaleCounter + (nf.Offset.xyz + nd_offset + random3((float)(nf.Seed + i)) * 100.0) * poworker;
+        float3 position = pos / nf.Scale.xyz * scaleCounter + (nf.Offset.xyz + nd_offset + random3((float)(nf.Seed + i)) * 100.0) * offsetCounter;
         float temp = evaluate(position, nf.NoiseType, nf.CellReturnType, nf.Jitter);
         sum += temp * amplitudeCounter;
         sumDamper += amplitudeCounter;
         scaleCounter *= nf.Lacunarity;
-        poworker *= nf.Lacunarity;
+        offsetCounter *= nf.Lacunarity;
         amplitudeCounter *= nf.Persistance;
     }
     sum = sumDamper > 0.0 ? sum / sumDamper : sum;
@@ -335,40 +335,38 @@ float processNoiseFilter(float2 pos, NoiseFilterS nf, float2 nd_offset)
 {
     float amplitudeCounter = 1.0;
     float scaleCounter = nf.Frequency;
-    float poworker = 1.0;
+    float offsetCounter = 1.0;
     float sumDamper = 0.0, sum = 0.0;
     for (uint i = 0; i < nf.Octaves; i++)
     {
-        float2 position = pos / nf.Scale.xy * scaleCounter + (nf.Offset.xy + nd_offset + random2((float)(nf.Seed + i)) * 100.0) * poworker;
+        float2 position = pos / nf.Scale.xy * scaleCounter + (nf.Offset.xy + nd_offset + random2((float)(nf.Seed + i)) * 100.0) * offsetCounter;
         float temp = evaluate(position, nf.NoiseType, nf.CellReturnType, nf.Jitter);
         sum += temp * amplitudeCounter;
         sumDamper += amplitudeCounter;
         scaleCounter *= nf.Lacunarity;
-        poworker *= nf.Lacunarity;
+        offsetCounter *= nf.Lacunarity;
         amplitudeCounter *= nf.Persistance;
     }
     sum = sumDamper > 0.0 ? sum / sumDamper : sum;
     return PostProcess(sum, nf.RidgeInvPowNorm, nf.PowAmount);
 }
 
-// In 1D, amplitudecounter grows by Lacunarity and scales the offset, while scalecounter shrinks
-// by Persistance and is the octave weight (as in the C#).
 float processNoiseFilter(float pos, NoiseFilterS nf, float nd_offset)
 {
-    float scalecounter = 1.0, amplitudecounter = 1.0;
-    float tempscale = nf.Frequency;
-    float sumdamper = 0.0, sum = 0.0;
+    float amplitudeCounter = 1.0, offsetCounter = 1.0;
+    float scaleCounter = nf.Frequency;
+    float sumDamper = 0.0, sum = 0.0;
     for (uint i = 0; i < nf.Octaves; i++)
     {
-        float position = pos / nf.Scale.x * tempscale + (nf.Offset.x + nd_offset + random((float)(nf.Seed + i)) * 100.0) * amplitudecounter;
+        float position = pos / nf.Scale.x * scaleCounter + (nf.Offset.x + nd_offset + random((float)(nf.Seed + i)) * 100.0) * offsetCounter;
         float temp = evaluate(position, nf.NoiseType, nf.CellReturnType, nf.Jitter);
-        sum += temp * scalecounter;
-        sumdamper += scalecounter;
-        tempscale *= nf.Lacunarity;
-        amplitudecounter *= nf.Lacunarity;
-        scalecounter *= nf.Persistance;
+        sum += temp * amplitudeCounter;
+        sumDamper += amplitudeCounter;
+        scaleCounter *= nf.Lacunarity;
+        offsetCounter *= nf.Lacunarity;
+        amplitudeCounter *= nf.Persistance;
     }
-    sum = sumdamper > 0.0 ? sum / sumdamper : sum;
+    sum = sumDamper > 0.0 ? sum / sumDamper : sum;
     return PostProcess(sum, nf.RidgeInvPowNorm, nf.PowAmount);
 }
 
