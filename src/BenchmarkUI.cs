@@ -311,7 +311,7 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         };
         _btnSmallBench.AddToClassList("grow");
         ButtonsContainer.Add(_btnSmallBench);
-        var _btnComputeOnce = new Button(() =>
+        var btnComputeOnce = new Button(() =>
         {
             _computeOnce = true;
             _smallBenchmark = false;
@@ -320,8 +320,8 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         {
             text = "Compute Once"
         };
-        _btnComputeOnce.AddToClassList("grow");
-        ButtonsContainer.Add(_btnComputeOnce);
+        btnComputeOnce.AddToClassList("grow");
+        ButtonsContainer.Add(btnComputeOnce);
 
         var longBenchmarkFoldout = new Foldout() { text = "Long benchmark settings" };
         _toggleLongBenchmark = new Button(() =>
@@ -653,15 +653,15 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         return $"{_noiseData.NoiseName}-{ComputeMode}{unityNoise}{optimized}{withMeshUpdate}{withReturn}{multiThreaded}.json";
     }
 
-    private bool _bing = true;
+    private bool _darkerLabel = true;
     private Label WriteBenchmarkResultsToLabel(float avg)
     {
         Label text = new();
-        if(_bing)
+        if(_darkerLabel)
         {
             text.AddToClassList("bit-darker");
         }        
-        _bing = !_bing;
+        _darkerLabel = !_darkerLabel;
         text.text += GetBenchmarkName() + "\n";
         text.text += $"Dimensions = {_noiseData.Dimensions}D; Resolution = {_noiseData.Resolution.x}\n";
         text.text += $"Number of renders = {_benchNumCalculations}\n";

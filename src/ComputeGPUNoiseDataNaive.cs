@@ -20,36 +20,36 @@ public class ComputeGPUNoiseDataNaive : ComputeGPUNoiseBase
 
     public override void OnNoiseUpdate(NoiseDataContainer ndc)
     {
-        NoiseDataS timelyND = ndc.Data;
+        NoiseDataS nd = ndc.Data;
         // Scale is multiplied per axis by the resolution, with w multiplied by 1. For example, a
         // resolution of (64,32,1) turns a scale of (1,1,1,s) into (64,32,1,s).
-        timelyND.Scale *= new float4(timelyND.Resolution, 1);
-        UpdateNoiseDataBuffer(timelyND);
+        nd.Scale *= new float4(nd.Resolution, 1);
+        UpdateNoiseDataBuffer(nd);
         {
-            if (_noiseFilterBuffer == null || _noiseFilterBuffer.count != timelyND.NoiseFiltersCount)
+            if (_noiseFilterBuffer == null || _noiseFilterBuffer.count != nd.NoiseFiltersCount)
             {
                 _noiseFilterBuffer?.Dispose();
                 // At least one element is allocated because a ComputeBuffer cannot have a count of
                 // zero. With no filters, a one-element buffer stays bound and no data is uploaded.
-                _noiseFilterBuffer = new ComputeBuffer(max(1, (int)timelyND.NoiseFiltersCount), Marshal.SizeOf(typeof(NoiseFilterS)));
+                _noiseFilterBuffer = new ComputeBuffer(max(1, (int)nd.NoiseFiltersCount), Marshal.SizeOf(typeof(NoiseFilterS)));
             }
 
             _computeNoiseShader.SetBuffer(_kernelIndex, "_noiseFilterBuffer", _noiseFilterBuffer);
-            if(timelyND.NoiseFiltersCount > 0)
+            if(nd.NoiseFiltersCount > 0)
             {
                 _noiseFilterBuffer.SetData(ndc.NoiseFilters);
             }
                 
-            if (_dwFilterBuffer == null || _dwFilterBuffer.count != timelyND.DWFiltersCount)
+            if (_dwFilterBuffer == null || _dwFilterBuffer.count != nd.DWFiltersCount)
             {
                 _dwFilterBuffer?.Dispose();
-                _dwFilterBuffer = new ComputeBuffer(max(1, (int)timelyND.DWFiltersCount), Marshal.SizeOf(typeof(NoiseFilterS)));
+                _dwFilterBuffer = new ComputeBuffer(max(1, (int)nd.DWFiltersCount), Marshal.SizeOf(typeof(NoiseFilterS)));
                 // The buffer is rebound only when it is recreated. The kernel index is set only in
                 // the constructors, so the existing binding stays valid.
                 _computeNoiseShader.SetBuffer(_kernelIndex, "_dwFilterBuffer", _dwFilterBuffer);
             }
 
-            if (timelyND.DWFiltersCount > 0)
+            if (nd.DWFiltersCount > 0)
             {
                 _dwFilterBuffer.SetData(ndc.DWFilters);
             }

@@ -216,8 +216,8 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
             var noiseFilters = new NoiseFilterListField(this, NoiseFilters) { text = "Noise Filters" };
             scrollView.Add(noiseFilters);
 
-            var DWFilters = new NoiseFilterListField(this, this.DWFilters) { text = "Domain Warp Filters" };
-            scrollView.Add(DWFilters);
+            var dwFilters = new NoiseFilterListField(this, DWFilters) { text = "Domain Warp Filters" };
+            scrollView.Add(dwFilters);
 
             BuildPostProcess();
             scrollView.Add(_postProcessContainer);

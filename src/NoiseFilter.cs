@@ -6,7 +6,7 @@ using UnityEngine.UIElements;
 public partial class NoiseFilter : NoiseUIBase, IToggleable
 {
     /// <summary>
-    /// Element whose visibility Show, Hide and Toggle change; the shown code never assigns it.
+    /// Not used: Show, Hide and Toggle change this filter's own display style.
     /// </summary>
     public VisualElement Target { get; set; }
     public bool Visible { get; set; } = true;
@@ -132,11 +132,11 @@ public partial class NoiseFilter : NoiseUIBase, IToggleable
         {
             // Negative seeds are clamped to 0 because the value is later cast to uint in
             // GetNoiseFilterStruct; for example -5 is stored as 0.
-            int tmp = evt.newValue < 0? 0: evt.newValue;
+            int clamped = evt.newValue < 0? 0: evt.newValue;
             // The field is rewritten without notifying so the clamp does not fire this callback
             // again.
-            seed.SetValueWithoutNotify(tmp);
-            Seed = tmp;
+            seed.SetValueWithoutNotify(clamped);
+            Seed = clamped;
             NoiseData.MarkDirty();
         });
         _basicContainer.Add(seed);

@@ -131,12 +131,12 @@ public abstract partial class NoiseUIBase : VisualElement
     /// </summary>
     public uint GetPostProcessCombinedBools()
     {
-        uint noise = 0;
-        if (Ridged) noise = (noise | (1 << 0));
-        if (Invert) noise = (noise | (1 << 1));
-        if (UsePowerFunction) noise = (noise | (1 << 2));
-        if (Normalize01) noise = (noise | (1 << 3));
-        return noise;
+        uint combinedBools = 0;
+        if (Ridged) combinedBools = (combinedBools | (1 << 0));
+        if (Invert) combinedBools = (combinedBools | (1 << 1));
+        if (UsePowerFunction) combinedBools = (combinedBools | (1 << 2));
+        if (Normalize01) combinedBools = (combinedBools | (1 << 3));
+        return combinedBools;
     }
 
     VisualElement GetFloatDimensionsField(int dimensions, string name, float4 initialValue, Action<float4> onValueChanged)

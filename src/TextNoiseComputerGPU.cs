@@ -85,17 +85,17 @@ public class TextNoiseComputerGPU
 
     public void OnNoiseUpdate(NoiseDataContainer ndc)
     {
-        NoiseDataS timelyND = ndc.Data;
-        timelyND.Scale *= new float4(timelyND.Resolution, 1);
+        NoiseDataS nd = ndc.Data;
+        nd.Scale *= new float4(nd.Resolution, 1);
         bool dimChanged = _noiseDataContainer == null || ndc.Data.Dimensions != _noiseDataContainer.Data.Dimensions; 
         // A Dimensions value outside 1 to 4 throws a KeyNotFoundException. The kernel has to be
         // selected before any buffers are bound, because every SetBuffer call targets
         // _kernelIndex.
-        _kernelIndex = _dimToKernelMap[timelyND.Dimensions];
+        _kernelIndex = _dimToKernelMap[nd.Dimensions];
         _noiseDataContainer = ndc;
         // The texture colours are bound per kernel, so a new kernel gets them too.
         if (dimChanged && _textureColorsBuffer != null) _computeNoiseShader.SetBuffer(_kernelIndex, "_textureColorsBuffer", _textureColorsBuffer);
-        UpdateNoiseDataBuffer(timelyND);
+        UpdateNoiseDataBuffer(nd);
         uint filterCount = ndc.Data.NoiseFiltersCount + ndc.Data.DWFiltersCount;
         if (_noiseFilterBuffer == null || _noiseFilterBuffer.count != filterCount)
         {
@@ -112,11 +112,11 @@ public class TextNoiseComputerGPU
         }
 
         // For example, a 3D resolution of (32,32,8) gives 8192 results.
-        uint resultSize = timelyND.Resolution.x;
-        if (timelyND.Dimensions > 1)
-            resultSize *= timelyND.Resolution.y;
-        if (timelyND.Dimensions > 2)
-            resultSize *= timelyND.Resolution.z;
+        uint resultSize = nd.Resolution.x;
+        if (nd.Dimensions > 1)
+            resultSize *= nd.Resolution.y;
+        if (nd.Dimensions > 2)
+            resultSize *= nd.Resolution.z;
             
         // A change in dimension switches to a different kernel. Recreating the buffers rebinds
         // _colors and _normals to that new kernel, even when the size stays the same.

@@ -69,5 +69,5 @@ public partial class TextureColorListField : CustomListField<TextureColorField>
         }
     }
     
-    void OnChildValueChanged(TextureColorStruct thing) => OnValueChanged();
+    void OnChildValueChanged(TextureColorStruct textureColor) => OnValueChanged();
 }

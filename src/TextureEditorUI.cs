@@ -310,12 +310,12 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
         // visibility.
         if (UIManager.CurrentNoiseData != _noiseData)
         {
-            bool current = UIManager.CurrentNoiseData.Visible;
+            bool wasVisible = UIManager.CurrentNoiseData.Visible;
 
             UIManager.CurrentNoiseData.Hide();
             UIManager.CurrentNoiseData = _noiseData;
 
-            if (current)
+            if (wasVisible)
                 _noiseData.Show();
         }
 

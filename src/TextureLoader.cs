@@ -42,12 +42,12 @@ public partial class TextureLoader : VisualElement, IToggleable
         _textureListField.Clear();
 
         // The SortedSet removes duplicate file names and lists them alphabetically.
-        foreach (var nd in new SortedSet<string>(SaveLoadSystem.GetTextureDataFileNames()))
+        foreach (var fileName in new SortedSet<string>(SaveLoadSystem.GetTextureDataFileNames()))
         {
             // Assignment rather than Add, because the dictionary persists between rebuilds and
             // keys can repeat.
-            TextureDataDict[nd] = SaveLoadSystem.LoadTextureData(nd);
-            var element = BuildTextButton(TextureDataDict[nd]);
+            TextureDataDict[fileName] = SaveLoadSystem.LoadTextureData(fileName);
+            var element = BuildTextButton(TextureDataDict[fileName]);
             _textureListField.Add(element);
         }
     }
