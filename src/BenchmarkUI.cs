@@ -601,9 +601,7 @@ public partial class BenchmarkUI : VisualElement, INoiseGetter, IToggleable
         {
             return false;
         }
-        int currentOption = (int)ComputeMode;
-        currentOption++;
-        ComputeMode = (EComputeMode)currentOption;
+        ComputeMode++;
         _computeModeField.value = ComputeMode;
         return true;
     }

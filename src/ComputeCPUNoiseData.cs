@@ -35,7 +35,7 @@ public class ComputeCPUNoiseData : ComputeNoiseBase
     public override void OnNoiseUpdate(NoiseDataContainer ndc)
     {
         // Same scaling as the job path: xyz are multiplied by the resolution and w stays as is.
-        ndc.Data.Scale *= new float4((float3)ndc.Data.Resolution, 1);
+        ndc.Data.Scale *= new float4(ndc.Data.Resolution, 1);
         
         UpdateResultsArray(ndc);
         _noiseDataContainer = ndc;

@@ -29,7 +29,7 @@ public abstract class ComputeCPUNoiseDataJobsBase : ComputeNoiseBase
     {
         // Scale is multiplied by the resolution in xyz and left as is in w; for example a
         // resolution of (256,256,1) with scale 1 gives (256,256,1,1).
-        ndc.Data.Scale *= new float4((float3)ndc.Data.Resolution, 1);
+        ndc.Data.Scale *= new float4(ndc.Data.Resolution, 1);
 
         // A running job still reads and writes both native arrays, so it has to finish before they
         // are disposed or replaced.

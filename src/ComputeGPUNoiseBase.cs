@@ -108,7 +108,7 @@ public class ComputeGPUNoiseData : ComputeGPUNoiseBase
         NoiseDataS nd = ndc.Data;
 
         // A local copy is scaled, so ndc.Data keeps its unscaled Scale, unlike in the CPU paths.
-        nd.Scale *= new float4((float3)nd.Resolution, 1);
+        nd.Scale *= new float4(nd.Resolution, 1);
         
         // The dimension check runs before _noiseDataContainer is updated; the first call relies on
         // the base constructor having set it.

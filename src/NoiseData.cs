@@ -419,15 +419,6 @@ public partial class NoiseData : NoiseUIBase, IToggleable, IDisposable
         _isDirty = false;
         _title.text = "Noise Editor: " + NoiseName;
 
-
-        var nfsList = new List<NoiseFilterS>();
-        foreach (var filter in NoiseFilters)
-            nfsList.Add(filter.GetNoiseFilterStruct());
-
-        var dwfsList = new List<NoiseFilterS>();
-        foreach (var filter in DWFilters)
-            dwfsList.Add(filter.GetNoiseFilterStruct());
-
         var ndc = GetNoiseDataStructs();
         SaveLoadSystem.SaveNoiseData(NoiseName, ndc);
 

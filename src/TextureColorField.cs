@@ -75,7 +75,7 @@ public partial class TextureColorField : VisualElement, INotifyValueChanged<Text
         {
             MinValue = 0,
             GradientTop = 0,
-            Color = (float4)(Vector4)Color.HSVToRGB(Random.Range(0, 1f), 1, 1)
+            Color = (Vector4)Color.HSVToRGB(Random.Range(0, 1f), 1, 1)
         };
         BuildUI();
         SetValueWithoutNotify(initStruct);
@@ -87,7 +87,7 @@ public partial class TextureColorField : VisualElement, INotifyValueChanged<Text
         {
             MinValue = minValue,
             GradientTop = 0,
-            Color = (float4)(Vector4)Color.HSVToRGB(Random.Range(0, 1f), 1, 1)
+            Color = (Vector4)Color.HSVToRGB(Random.Range(0, 1f), 1, 1)
         };
         BuildUI();
         SetValueWithoutNotify(initStruct);
@@ -105,7 +105,7 @@ public partial class TextureColorField : VisualElement, INotifyValueChanged<Text
         {
             MinValue = MinValue,
             GradientTop = GradientTop,
-            Color = (float4)(Vector4)Color
+            Color = (Vector4)Color
         };
     }
 

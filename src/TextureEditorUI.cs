@@ -186,9 +186,6 @@ public partial class TextureEditorUI : VisualElement, INoiseGetter, IToggleable
 
     public void OnTextureUpdate()
     {
-        // The returned list is not used here. GetStruct collects the colours again.
-        GetTextureColorStructs();
-
         TexturePreview.OnTextureUpdate(GetStruct());
     }
 
