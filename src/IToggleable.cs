@@ -13,7 +13,7 @@ public interface IToggleable
     void Hide();
 
     /// <summary>
-    /// Returns a bool, presumably the visibility after toggling.
+    /// Returns the visibility after toggling.
     /// </summary>
     bool Toggle();
 }

@@ -174,7 +174,6 @@ public partial class NoiseLoader : VisualElement, IToggleable
             Hide();
         else
             Show();
-        // Returns the state from before the toggle, not the new one.
         return Visible;
     }
 }
